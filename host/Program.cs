@@ -17,7 +17,7 @@ static class Program
     {
         Scenes.Register();
         SceneManager.LoadScene("FrontEnd");
-        Run(1);
+        Run(2);
 
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -27,11 +27,7 @@ static class Program
             if (words.Length == 0)
                 continue;
             if (words[0] == "space")
-            {
-                Engine.SetKeys(KeyCode.Space);
-                Run(1);
-                Engine.SetKeys();
-            }
+                Run(1, KeyCode.Space);
             else if (words[0] == "click" && words.Length == 2)
             {
                 // What the stage button's onClick does, when the front end shows that button.
@@ -43,17 +39,15 @@ static class Program
             else if (words[0] == "gizmos")
                 Engine.DrawGizmos();
             else if (words.Length == 2 && float.TryParse(words[1], out seconds))
-            {
-                Engine.SetKeys(words[0].Where("wasd".Contains).Select(c => Enum.Parse<KeyCode>(c.ToString().ToUpper())).ToArray());
-                Run((int)Math.Round(seconds / Time.fixedDeltaTime));
-                Engine.SetKeys();
-            }
+                Run((int)Math.Round(seconds / Time.fixedDeltaTime), words[0].Where("wasd".Contains).Select(c => Enum.Parse<KeyCode>(c.ToString().ToUpper())).ToArray());
         }
     }
 
-    // Steps frames of game time, printing the bike's position, speed and cash once a second.
-    static void Run(int frames)
+    // Steps frames of game time with the keys held, printing the bike's position, speed and
+    // cash once a second.
+    static void Run(int frames, params KeyCode[] keys)
     {
+        Engine.SetKeys(keys);
         for (int i = 0; i < frames; i++)
         {
             Engine.Step();
@@ -61,5 +55,7 @@ static class Program
             if (++s_frame % 50 == 0 && bike != null)
                 Console.WriteLine("bike {0} speed {1:F1} cash £{2}", bike.transform.position, bike.GetComponent<Rigidbody>().velocity.magnitude, GameManager.Instance.Cash);
         }
+
+        Engine.SetKeys();
     }
 }

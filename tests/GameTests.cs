@@ -122,7 +122,9 @@ public class GameTests
         audio.m_sfx.Add(new AudioManager.SFX { id = "twice", clip = new AudioClip { name = "second" } });
         audio.PlayOneShot("twice");
         audio.PlayOneShot("unknown");
-        Assert.Equal(2, Count("sound .*") - Count("sound select"));
+        Assert.Equal(1, Count("sound first"));
+        Assert.Equal(1, Count("sound second"));
+        Assert.Equal(3, Count("sound .*"));
     }
 
     [Fact]
@@ -300,5 +302,17 @@ public class GameTests
         GameManager.Instance.AddCash(500);
         Run(5f);
         Assert.InRange((camera.transform.position - Named("WinView").position).magnitude, 0f, 0.1f);
+    }
+
+    [Fact]
+    public void WaypointGizmosLinkTheirGroupAndShowFacingAndRadius()
+    {
+        StartStage(1);
+        Engine.DrawGizmos();
+
+        Assert.Equal(10, Count("gizmo sphere .* 1"));
+        Assert.Equal(6, Count(Regex.Escape("gizmo line (-1.50, 0.00, 10.00) (") + ".*"));
+        Assert.Equal(0, Count(Regex.Escape("gizmo line (-1.50, ") + ".*" + Regex.Escape(" (1.50, ") + ".*"));
+        Assert.Equal(1, Count(Regex.Escape("gizmo line (-1.50, 0.00, 10.00) (-1.50, 0.00, 12.00)")));
     }
 }
