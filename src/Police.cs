@@ -3,7 +3,7 @@ using UnityEngine;
 public class Police : MonoBehaviour
 {
     // A little under the bike's top speed, so a rider at full speed gets away.
-    public float m_speed = 8f;
+    const float c_speed = 8f;
 
     BikeController m_target;
 
@@ -21,6 +21,6 @@ public class Police : MonoBehaviour
         var toTarget = m_target.transform.position - transform.position;
         toTarget.y = 0f;
         transform.rotation = Quaternion.LookRotation(toTarget);
-        transform.position += transform.forward * m_speed * Time.deltaTime;
+        transform.position += transform.forward * c_speed * Time.deltaTime;
     }
 }

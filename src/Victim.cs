@@ -6,12 +6,12 @@ using UnityEngine;
 /// </summary>
 public class Victim : MonoBehaviour
 {
-    public int m_lootValue = 50;
-    public string m_lootDesc = "Handbag";
+    public int m_lootValue;
+    public string m_lootDesc;
     public GameObject m_lootItem;
-    public float m_walkSpeed = 1.5f;
-    public float m_runSpeed = 4f;
 
+    const float c_walkSpeed = 1.5f;
+    const float c_runSpeed = 4f;
     const float c_crossChance = 0.2f;
     const float c_lookTime = 2f;
 
@@ -67,7 +67,7 @@ public class Victim : MonoBehaviour
         }
 
         var toTarget = m_targetPos - transform.position;
-        var step = (m_robbed ? m_runSpeed : m_walkSpeed) * Time.deltaTime;
+        var step = (m_robbed ? c_runSpeed : c_walkSpeed) * Time.deltaTime;
         if (toTarget.magnitude > step)
         {
             transform.rotation = Quaternion.LookRotation(toTarget);
