@@ -13,22 +13,30 @@ namespace UnityEngine
         Vector3 Min => transform.position + center - size * 0.5f;
         Vector3 Max => transform.position + center + size * 0.5f;
 
-        internal bool Overlaps(BoxCollider o) =>
-            Enumerable.Range(0, 3).All(i => Min[i] < o.Max[i] && o.Min[i] < Max[i]);
+        internal bool Overlaps(BoxCollider o)
+        {
+            Vector3 min = Min, max = Max, otherMin = o.Min, otherMax = o.Max;
+            return Enumerable.Range(0, 3).All(i => min[i] < otherMax[i] && otherMin[i] < max[i]);
+        }
 
         // Slab test; a ray that starts inside the box doesn't hit it.
         internal bool Hit(Ray ray, float dist)
         {
+            Vector3 min = Min, max = Max;
             float near = float.NegativeInfinity, far = float.PositiveInfinity;
             for (int i = 0; i < 3; i++)
             {
                 var d = ray.direction[i];
-                var a = (Min[i] - ray.origin[i]) / d;
-                var b = (Max[i] - ray.origin[i]) / d;
-                if (d == 0f && (ray.origin[i] <= Min[i] || ray.origin[i] >= Max[i]))
-                    return false;
-                if (d != 0f)
+                var o = ray.origin[i];
+                if (d == 0f)
                 {
+                    if (o <= min[i] || o >= max[i])
+                        return false;
+                }
+                else
+                {
+                    var a = (min[i] - o) / d;
+                    var b = (max[i] - o) / d;
                     near = System.Math.Max(near, System.Math.Min(a, b));
                     far = System.Math.Min(far, System.Math.Max(a, b));
                 }
