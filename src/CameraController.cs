@@ -57,11 +57,11 @@ public class CameraController : MonoBehaviour
         if (m_target != null)
         {
             // During the intro the rig snaps to the bike. Afterwards it eases toward it by eight
-            // times the fixed step.
+            // times the frame time.
             if (GameManager.Instance.IntroTimer > 0)
                 transform.position = m_target.TransformToChase.position;
             else
-                transform.position = Vector3.Lerp(transform.position, m_target.TransformToChase.position, Time.fixedDeltaTime * 8f);
+                transform.position = Vector3.Lerp(transform.position, m_target.TransformToChase.position, Time.deltaTime * 8f);
 
             var fwdz = m_target.transform.forward.z;
             // The view only flips once the bike moves fast and points clearly along +z or -z,
@@ -77,17 +77,17 @@ public class CameraController : MonoBehaviour
             // The flip takes about 1.3 seconds at 0.75 per unit of time. Field of view only
             // follows speed once the flip has finished.
             if (m_dirLerp < m_targetLerp)
-                m_dirLerp = Mathf.Clamp01(m_dirLerp + Time.fixedDeltaTime * 0.75f);
+                m_dirLerp = Mathf.Clamp01(m_dirLerp + Time.deltaTime * 0.75f);
             else if (m_dirLerp > m_targetLerp)
-                m_dirLerp = Mathf.Clamp01(m_dirLerp - Time.fixedDeltaTime * 0.75f);
+                m_dirLerp = Mathf.Clamp01(m_dirLerp - Time.deltaTime * 0.75f);
             else
             {
                 // Field of view widens quickly as speed rises and narrows four times more slowly
                 // as it falls.
                 if (m_target.NormalizedSpeed > m_fovLerp)
-                    m_fovLerp = Mathf.Lerp(m_fovLerp, m_target.NormalizedSpeed, Time.fixedDeltaTime * 4f);
+                    m_fovLerp = Mathf.Lerp(m_fovLerp, m_target.NormalizedSpeed, Time.deltaTime * 4f);
                 else
-                    m_fovLerp = Mathf.Lerp(m_fovLerp, m_target.NormalizedSpeed, Time.fixedDeltaTime * 1f);
+                    m_fovLerp = Mathf.Lerp(m_fovLerp, m_target.NormalizedSpeed, Time.deltaTime * 1f);
 
                 m_camera.fieldOfView = Mathf.Lerp(m_nearFov, m_farFov, m_fovLerp);
             }
@@ -99,7 +99,7 @@ public class CameraController : MonoBehaviour
 
             if (GameManager.Instance.PlayerBike.IsDead)
             {
-                m_deadLerp = Mathf.Lerp(m_deadLerp, 1f, Time.fixedDeltaTime);
+                m_deadLerp = Mathf.Lerp(m_deadLerp, 1f, Time.deltaTime);
             }
             else if (GameManager.Instance.IntroTimer > 0)
             {
@@ -109,7 +109,7 @@ public class CameraController : MonoBehaviour
             }
             else if (GameManager.Instance.IsSuccess)
             {
-                m_winLerp = Mathf.Lerp(m_winLerp, 1f, Time.fixedDeltaTime);
+                m_winLerp = Mathf.Lerp(m_winLerp, 1f, Time.deltaTime);
             }
             else
             {

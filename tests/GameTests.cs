@@ -299,8 +299,12 @@ public class GameTests
         Assert.InRange((camera.transform.position - rig.position - new Vector3(-6f, 3f, -4f)).magnitude, 0f, 0.01f);
         Assert.True(camera.fieldOfView > 65f);
 
+        // At ten frames a second the win view is still reached in five seconds.
         GameManager.Instance.AddCash(500);
-        Run(5f);
+        Time.deltaTime = 0.1f;
+        for (int i = 0; i < 50; i++)
+            Engine.Step();
+        Time.deltaTime = Time.fixedDeltaTime;
         Assert.InRange((camera.transform.position - Named("WinView").position).magnitude, 0f, 0.1f);
     }
 
