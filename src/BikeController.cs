@@ -237,8 +237,7 @@ public class BikeController : MonoBehaviour
             m_steering = Mathf.Lerp(m_steering, 0f, dt * c_autoCentreRate);
             m_steering = Mathf.Clamp(m_steering + steeringInput * c_autoCentreRate * dt, -1f, 1f);
 
-            var rotAmt = 1f;
-            var rot = Quaternion.AxisAngle(GetBikeUpVec(), m_steering * c_steeringRate * dt * rotAmt) * transform.rotation;
+            var rot = Quaternion.AxisAngle(GetBikeUpVec(), m_steering * c_steeringRate * dt) * transform.rotation;
             m_rb.MoveRotation(rot);
 
             var targetVelocity = m_rb.velocity;

@@ -31,8 +31,7 @@ public class CameraController : MonoBehaviour
 
     void Start()
     {
-        var bikeController = FindObjectOfType<BikeController>();
-        m_target = bikeController;
+        m_target = FindObjectOfType<BikeController>();
 
         // The offset and rotations set in the scene become the base view. Mirrored copies are
         // built for when the bike faces the other way along z.

@@ -7,7 +7,7 @@ public class FrontEnd : MonoBehaviour
 		Time.timeScale = 1f;
 
 		// Reading Instance makes sure the persistent audio manager exists from the menu onward.
-		var x = AudioManager.Instance;
+		_ = AudioManager.Instance;
 	}
 
 	void Update()
