@@ -35,7 +35,7 @@ public class BikeController : MonoBehaviour
     int m_collisionLayers;
     bool m_frontWheelGrounded;
     bool m_rearWheelGrounded;
-    Quaternion m_initialHandlebarTransform;
+    Quaternion m_initialHandlebarRot;
     float m_wheelRot;
     Vector3 m_snatchItemSrc = Vector3.zero;
     
@@ -54,7 +54,7 @@ public class BikeController : MonoBehaviour
 		m_rb = GetComponent<Rigidbody>();
         m_collisionLayers = 1 << LayerMask.NameToLayer("Default");
         m_animator = GetComponentInChildren<Animator>();
-        m_initialHandlebarTransform = m_handlebarMesh.transform.localRotation;
+        m_initialHandlebarRot = m_handlebarMesh.transform.localRotation;
         m_headlight.SetActive(GameManager.Instance.IsNight);
 	}
 
@@ -243,9 +243,9 @@ public class BikeController : MonoBehaviour
             var targetVelocity = m_rb.velocity;
             // Drops sideways velocity so the bike does not slide. Vertical velocity is left to
             // gravity.
-            var absVelocity = Vector3.Dot(m_rb.velocity, forwardVec) * forwardVec;
-            targetVelocity.x = absVelocity.x;
-            targetVelocity.z = absVelocity.z;
+            var forwardVelocity = Vector3.Dot(m_rb.velocity, forwardVec) * forwardVec;
+            targetVelocity.x = forwardVelocity.x;
+            targetVelocity.z = forwardVelocity.z;
 
             var speed = new Vector2(targetVelocity.x, targetVelocity.z).magnitude;
             if (Vector3.Dot(new Vector2(targetVelocity.x, targetVelocity.z), new Vector2(forwardVec.x, forwardVec.z)) < 0f)
@@ -288,7 +288,7 @@ public class BikeController : MonoBehaviour
         if (Vector3.Dot(m_rb.velocity, forwardVec) < 0)
             m_speed = -m_speed;
 
-		m_handlebarMesh.transform.localRotation = m_initialHandlebarTransform * Quaternion.Euler(0f, m_steering * m_maxHandlebarRot, 0f);
+		m_handlebarMesh.transform.localRotation = m_initialHandlebarRot * Quaternion.Euler(0f, m_steering * m_maxHandlebarRot, 0f);
 	}
 
     void DoGroundedCheck()
